@@ -85,7 +85,7 @@ namespace Bralavia.ManageWPK.Domain.Adapters
 
             // Only this folder's own files are sent here; subfolders are handled by the recursion
             // below.
-            ftpClient.UploadFiles(files, remotePath, FtpExists.Overwrite, createRemoteDir: true, verifyOptions: FtpVerify.Retry, errorHandling: FtpError.Throw);
+            ftpClient.UploadFiles(files, remotePath, FtpRemoteExists.Overwrite, createRemoteDir: true, verifyOptions: FtpVerify.Retry, errorHandling: FtpError.Throw);
 
             foreach (DirectoryInfo subdirectory in localPath.EnumerateDirectories())
             {

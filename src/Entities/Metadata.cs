@@ -123,17 +123,16 @@ namespace Bralavia.ManageWPK.Domain.Entities
             this.NumFiles = files.Count;
 
             // The search matches the file name in any subfolder, ignoring case.
-            this.Exists = files.Exists(file => string.Compare(file.Name, this.ExeName, ignoreCase: true) == 0);
+            FileInfo exeFile = files.Find(file => string.Compare(file.Name, this.ExeName, ignoreCase: true) == 0);
+            this.Exists = exeFile != null;
 
             if (!this.Exists)
             {
                 throw new FileNotFoundException($"{this.ExeName} not found in {this.SourcePath}.");
             }
 
-            // The version is read only from the root-level path, so an executable found only in a
-            // subfolder passes the check above but fails here.
-            string currentFileName = Path.Combine(this.SourcePath, this.ExeName);
-            this.Version = FileVersionInfoHelper.GetProductVersion(currentFileName);
+            // The version is read from the file that the search found, in whichever subfolder.
+            this.Version = FileVersionInfoHelper.GetProductVersion(exeFile.FullName);
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace Bralavia.ManageWPK.Domain.Services
                 string destinationFileName = metadata.GetDestionationFileName(packageDto.DestinationPath, packageDto.PackageExtension);
                 // The wildcard adds the source contents without the source folder itself, while
                 // the metadata folder is added as a folder and keeps its name in the archive.
-                string[] paths = new[] { sourcePath + "\\*.*", tempMetadataPath };
+                string[] paths = new[] { Path.Combine(sourcePath, "*.*"), tempMetadataPath };
 
                 // Returns false when 7z exits with a non-zero code; the temp folder is removed
                 // either way.
