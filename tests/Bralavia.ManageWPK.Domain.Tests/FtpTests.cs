@@ -5,6 +5,7 @@ using FluentFTP;
 using Bralavia.ManageWPK.Domain.Adapters;
 using Bralavia.ManageWPK.Domain.Dtos;
 using Bralavia.ManageWPK.Domain.Entities;
+using Bralavia.ManageWPK.Domain.Helpers;
 using Bralavia.ManageWPK.Domain.Services;
 using Xunit;
 
@@ -38,14 +39,11 @@ namespace Bralavia.ManageWPK.Domain.Tests
                 NumFiles = files.Length,
                 Location = MetadataJson.GetLocation(packetType, "1.0.0.0")
             };
-            Directory.CreateDirectory(this._root);
-            File.WriteAllText(Path.Combine(this._root, Metadata.Consts.MetadataJsonFileName), metadataJson.Serialize());
+            FileHelper.Create(Path.Combine(this._root, Metadata.Consts.MetadataJsonFileName), metadataJson.Serialize());
 
             foreach (string file in files)
             {
-                string fileName = Path.Combine(this._root, metadataJson.Location, file);
-                Directory.CreateDirectory(Path.GetDirectoryName(fileName));
-                File.WriteAllText(fileName, file);
+                FileHelper.Create(Path.Combine(this._root, metadataJson.Location, file), file);
             }
 
             return metadataJson.Location;
