@@ -181,27 +181,28 @@ namespace Bralavia.ManageWPK.Domain.Adapters
         private bool Run(string arguments)
         {
             // 7z.exe is looked up through the working directory and PATH.
-            Process p = new Process
+            using (Process p = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
                     FileName = "7z.exe",
                     Arguments = arguments
                 }
-            };
-
-            if (this._silent)
+            })
             {
-                p.StartInfo.CreateNoWindow = true;
-                p.StartInfo.UseShellExecute = false;
-                p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                if (this._silent)
+                {
+                    p.StartInfo.CreateNoWindow = true;
+                    p.StartInfo.UseShellExecute = false;
+                    p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                }
+
+                p.Start();
+                p.WaitForExit();
+
+                // Any non-zero exit code, including warnings, counts as failure.
+                return p.ExitCode == 0;
             }
-
-            p.Start();
-            p.WaitForExit();
-
-            // Any non-zero exit code, including warnings, counts as failure.
-            return p.ExitCode == 0;
         }
 
         private string TransformPassword(string value)

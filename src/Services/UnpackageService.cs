@@ -158,10 +158,11 @@ namespace Bralavia.ManageWPK.Domain.Services
             {
                 string sourceFileName = Path.Combine(destinationPath, file);
                 // For example, with packet type 42, metadata.json becomes metadata_42.json; the
-                // type is not zero-padded here. File.Move throws if the target name already
-                // exists.
+                // type is not zero-padded here. A file of that name from an earlier unpack is
+                // replaced.
                 string fileName = $"{Path.GetFileNameWithoutExtension(file)}_{packetType}{Path.GetExtension(file)}";
                 string destinationFileName = Path.Combine(destinationPath, fileName);
+                File.Delete(destinationFileName);
                 File.Move(sourceFileName, destinationFileName);
             }
         }

@@ -97,6 +97,9 @@ namespace Bralavia.ManageWPK.Domain.Tests
             Assert.True(this.Unpackage(new ZipAdapter(true), packageFileName, "named", addName: true));
             Assert.True(File.Exists(Path.Combine(this._root, "named", "metadata_42.json")));
             Assert.True(File.Exists(Path.Combine(this._root, "named", "insertToTSV_42.sql")));
+
+            // Unpacking again with AddName replaces the renamed metadata files.
+            Assert.True(this.Unpackage(new ZipAdapter(true), packageFileName, "named", addName: true));
         }
 
         [Fact]
